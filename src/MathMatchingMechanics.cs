@@ -77,7 +77,7 @@ public class MathMatchingMechanics : CoreMonoBehaviour
 	public SequenceMatchingStats GameStats = new SequenceMatchingStats();
 
 	/// <summary>
-	/// Set when a sequence is matched, and read once the detonation finishes, so that the new
+	/// Set when a sequence is matched, and read once the board is restored, so that the new
 	/// target is picked from the refilled board and not from tiles that are in the middle of
 	/// exploding.
 	/// </summary>
@@ -537,15 +537,15 @@ public class MathMatchingMechanics : CoreMonoBehaviour
 
 	private void OnTileDetonationComplete(int detonationId)
 	{
+	}
+
+	private void OnBoardRestoredAfterDetonation(int detonationId)
+	{
 		if (GenerateNewSequenceOnDetonationComplete)
 		{
 			GenerateNewSequenceOnDetonationComplete = false;
 			MathSequenceInfo = CreateNewMathSequence();
 		}
-	}
-
-	private void OnBoardRestoredAfterDetonation(int detonationId)
-	{
 	}
 
 	private bool MechanicCanTileJoinDragImpl(TileBehaviour potentialNewTile, GameLogic logic, List<TileBehaviour> currentDragTilesNeverChange)

@@ -29,6 +29,12 @@ public abstract class WorldTest : IDisposable {
 		return new GamePlayer(mode, difficulty, Console);
 	}
 
+	/// <summary>Holds the pointer down over a tile for a few frames, as a drag does between tiles.</summary>
+	protected static void Hold(GamePlayer player, int column, int row) {
+		Input.SetMouse(Camera.main.WorldToScreenPoint(player.Tile(column, row).transform.position), true);
+		player.Step(GamePlayer.FramesPerDragStep);
+	}
+
 	/// <summary>Sets the tile types from the top row down, a digit a tile: "1123" is Tile1, Tile1, Tile2, Tile3.</summary>
 	protected static void SetBoard(GamePlayer player, params string[] rows) {
 		for (int row = 0; row < rows.Length; row++) {
