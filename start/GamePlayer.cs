@@ -194,7 +194,7 @@ public class GamePlayer {
 
 		screen.Append(Engine.GuiText);
 		foreach (UILabel label in (UILabel[])UnityEngine.Object.FindObjectsOfType(typeof(UILabel))) {
-			if (!tileValueLabels.Contains(label) && label.text.Length > 0) {
+			if (!tileValueLabels.Contains(label) && label.text.Length > 0 && label.color.a > 0f) {
 				screen.AppendLine(label.name.Replace("(Clone)", string.Empty) + ": " + label.text.Replace(Environment.NewLine, " ") + (label.color == Color.white ? string.Empty : " [" + label.color + "]"));
 			}
 		}

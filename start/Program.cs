@@ -5,7 +5,8 @@ using System;
 /// </summary>
 public static class Program {
 	public static int Main(string[] args) {
-		if (args.Length < 1 || args.Length > 2 || Array.IndexOf(SceneBuilder.Modes, args[0]) < 0) {
+		if (args.Length < 1 || args.Length > 2 || Array.IndexOf(SceneBuilder.Modes, args[0]) < 0
+			|| (args.Length == 2 && Array.IndexOf(new string[] { "easy", "medium", "hard" }, args[1]) < 0)) {
 			Console.Error.WriteLine("usage: MODE [easy|medium|hard], MODE one of " + string.Join(", ", SceneBuilder.Modes));
 			Console.Error.WriteLine("commands: " + GamePlayer.Commands);
 			return 2;

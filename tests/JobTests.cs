@@ -108,6 +108,9 @@ public class JobTests : WorldTest {
 		GamePlayer player = Start("math");
 		MathMatchingMechanics math = player.Logic.GetComponent<MathMatchingMechanics>();
 		player.Execute("click HelpPanel OnCloseButtonClick");
+		Assert.Equal(36, math.TileValueDisplayer.BoardTileAndValueLabelBinder.Count);
+		MathMatchingUiTileDisplayer.TileAndLabelHolder shown = math.TileValueDisplayer.BoardTileAndValueLabelBinder[7];
+		Assert.Equal(Value(shown.TileComp).ToString(), shown.LabelTileValue.text);
 		SetValues(player, 3, 4, 5);
 		math.MathSequenceInfo = Target(math, 2, 7);
 
@@ -148,6 +151,9 @@ public class JobTests : WorldTest {
 		Assert.Contains("LevelSequenceCompletion: Lv.1 - 1/3", screen);
 		Assert.Contains("Target row: Tile", screen);
 
+		SequenceMatchingMechanics.SequenceHolder before = sequence.SequenceInfo;
+		player.Execute("key s");
+		Assert.NotSame(before, sequence.SequenceInfo);
 		player.Execute("key g");
 		player.Execute("wait 0.6");
 		Assert.Contains("FloatingLabel: Good Match!", player.Show());
@@ -194,6 +200,12 @@ public class JobTests : WorldTest {
 
 		player.Execute("click HelpPanel OnCloseButtonClick");
 		Assert.True(player.Logic.IsBoardAcceptingInput());
+
+		GamePlayer math = Start("math");
+		math.Execute("click HelpPanel OnCloseButtonClick");
+		math.Execute("click Hud");
+		Assert.True(GameObject.FindObjectOfType(typeof(HelpPanel)));
+		Assert.False(math.Logic.IsBoardAcceptingInput());
 	}
 
 	[Fact]
@@ -209,6 +221,10 @@ public class JobTests : WorldTest {
 		Assert.False(menus.PanelHelp.activeSelf || menus.PanelStats.activeSelf);
 		Assert.Equal(Vector3.zero, menus.PanelMain.transform.localPosition);
 		Assert.False(menus.PanelMain.animation.isPlaying);
+
+		player.Execute("click Menus OpenHelpMenu");
+		Assert.True(menus.PanelHelp.activeSelf);
+		Assert.False(menus.PanelMain.activeSelf || menus.PanelStats.activeSelf);
 	}
 
 	[Fact]
