@@ -25,8 +25,8 @@ public class AnimationHelpers
         AnimationState AnimState = FindAnimationState(AnimationComp, AnimStateName);
 
         // A null component was already warned about by the first overload, so only a missing state
-        // is reported here.
-        if ( AnimState == null && AnimationComp!=null )
+        // is reported here, and only when asked for.
+        if ( LogWarningIfNoStateFound && AnimState == null && AnimationComp!=null )
         {
             Debug.LogWarning("Unable to link to AnimationState with AnimStateName: (" + AnimStateName + ") for GO " + AnimationComp.name);
         }
