@@ -10,7 +10,6 @@ namespace UnityEngine
 	/// </summary>
 	public sealed class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public float nearClipPlane = 0.3f;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);

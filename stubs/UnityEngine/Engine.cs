@@ -58,7 +58,8 @@ namespace UnityEngine
 			foreach (MonoBehaviour behaviour in Running()) Invoke(behaviour, "Update", null);
 			foreach (Coroutine routine in coroutines.ToArray())
 			{
-				if (!IsRunning(routine.owner)) coroutines.Remove(routine);
+				// as in Unity, a coroutine ends with its behaviour or when its object is deactivated
+				if (routine.owner.destroyed || !routine.owner.gameObject.activeInHierarchy) coroutines.Remove(routine);
 				else if (routine.steppedFrame < frameCount && routine.resumeAt <= timeNow) Step(routine);
 			}
 			foreach (MonoBehaviour behaviour in Running()) Invoke(behaviour, "LateUpdate", null);

@@ -110,8 +110,6 @@ namespace UnityEngine
 		public int layer;
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
-
 		/// <summary>A new GameObject stands active at the scene's root.</summary>
 		public GameObject(string name)
 		{
@@ -129,7 +127,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return transformValue; } }
-		public GameObject gameObject { get { return this; } }
 
 		public bool activeSelf
 		{
@@ -238,7 +235,6 @@ namespace UnityEngine
 			set { owner.name = value; }
 		}
 
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
 		public T[] GetComponents<T>() where T : Component { return owner.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return owner.GetComponentInChildren<T>(); }
