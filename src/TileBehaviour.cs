@@ -27,6 +27,7 @@ public class TileBehaviour : CoreMonoBehaviour {
 	private int FlipTargetBoardPosY;
 	private bool IsInDrag;
 	private bool IsSelected;
+	private GameLogic ChainLogic;
 
 	public bool CanLinkToTile(TileBehaviour other) {
 		if (CanLinkToTileDel != null) {
@@ -66,8 +67,19 @@ public class TileBehaviour : CoreMonoBehaviour {
 	}
 
 	public void TileAddedToDrag(int countInDrag) {
+		if (ChainLogic == null) {
+			ChainLogic = FindObjectOfType(typeof(GameLogic)) as GameLogic;
+		}
 		IsInDrag = true;
 		UpdateProxyDepth();
+	}
+
+	// GameLogic drops a too-short or refused chain without a call to its tiles, so a tile that no
+	// longer stands in the chain drops back by itself
+	void LateUpdate() {
+		if (IsInDrag && !ChainLogic.SelectedTilesInDrag.Contains(this)) {
+			TileRemovedFromDrag();
+		}
 	}
 
 	public void TileRemovedFromDrag() {

@@ -27,6 +27,7 @@ public class RuleTests : WorldTest {
 
 		Hold(player, 1, 1);
 		Assert.Equal(new[] { player.Tile(0, 0), player.Tile(1, 1) }, chain);
+		Assert.Equal(GameLogic.DisplaylayerZ_TileSelectedPopPresentation, player.Tile(1, 1).TileVisibleProxy.transform.localPosition.z);
 		Assert.Equal(2, player.Logic.LineJunctionNodes.Count);
 		Assert.Equal(Color.red, player.Logic.GR.Lines[0].LineColor);
 		Assert.Equal(GameLogic.DisplayLayerZ_TilePresentation, player.Tile(2, 2).TileVisibleProxy.transform.localPosition.z);
@@ -45,6 +46,10 @@ public class RuleTests : WorldTest {
 		Assert.Empty(player.Logic.LineJunctionNodes);
 		Assert.Contains("(sound: TileDetonationFailed)", Console.ToString());
 		Assert.Contains("ScoreValue: 0", player.Show());
+		// the dropped tiles lie back on the board, even after a later press elsewhere
+		player.Execute("tap 2 0");
+		Assert.Equal(GameLogic.DisplayLayerZ_TilePresentation, player.Tile(0, 0).TileVisibleProxy.transform.localPosition.z);
+		Assert.Equal(GameLogic.DisplayLayerZ_TilePresentation, player.Tile(1, 0).TileVisibleProxy.transform.localPosition.z);
 	}
 
 	[Fact]
@@ -60,6 +65,7 @@ public class RuleTests : WorldTest {
 		Assert.False(math.Logic.BoardLockedForTileDetonation);
 		Assert.Contains("(sound: TileDetonationFailed)", Console.ToString());
 		TileBehaviour mathTile = math.Tile(0, 0);
+		Assert.Equal(GameLogic.DisplayLayerZ_TilePresentation, mathTile.TileVisibleProxy.transform.localPosition.z);
 		math.Execute("tap 0 0");
 		math.Execute("tap 1 0");
 		Assert.False(mathTile.IsDoingFlipTween);
