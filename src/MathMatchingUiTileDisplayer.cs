@@ -236,13 +236,13 @@ public class MathMatchingUiTileDisplayer : CoreMonoBehaviour {
 	
 
 	/// <summary>
-	/// Scale path goes half size, then full, then zero; the returned tween is added and played only
-	/// when autoPlay is set.
+	/// Scale path is added to the label's scale: one and a half, then double, then back to it; the
+	/// returned tween is added and played only when autoPlay is set.
 	/// </summary>
 	private Tween StartLabelPopTween(Transform tranny, bool autoPlay = true, float tweenTime = 0.5f) {
 		Transform trans_ = tranny;
 		Vector3[] myPath = new Vector3[3] { trans_.localScale * 0.5f, trans_.localScale, Vector3.zero };
-		TweenConfig vals_ = new TweenConfig().scalePath(new GoSpline(myPath));
+		TweenConfig vals_ = new TweenConfig().scalePath(new GoSpline(myPath), true);
 		Tween returnVal = new Tween(trans_, tweenTime, vals_);
 		if (autoPlay) {
 			Go.addTween(returnVal);

@@ -51,8 +51,8 @@ public class SequenceMatchingUiBridge : CoreMonoBehaviour
 				// label to be assigned.
 				Transform scoreLabelTransform = LabelScoreValue.transform;
 				
-				// The spline runs from half the current scale, through the full scale, to zero.
-				// For a scale of 1 it goes 0.5, 1, 0.
+				// The spline is added to the current scale: it grows by half, then by the full scale,
+				// and ends back at it. For a scale of 1 it goes 1.5, 2, 1.
 				Vector3[] path = {scoreLabelTransform.localScale * 0.5f, 
 								  scoreLabelTransform.localScale, 
 								  Vector3.zero};
@@ -63,7 +63,7 @@ public class SequenceMatchingUiBridge : CoreMonoBehaviour
 				// The completion callback resets the label to white, undoing the green tint set
 				// just above.
 				Tween scalePath = new Tween(scoreLabelTransform, 0.5f, new TweenConfig()
-		            .scalePath(new GoSpline(path)), (c) =>
+		            .scalePath(new GoSpline(path), true), (c) =>
 				{
 					LabelScoreValue.color = Color.white;
 				});

@@ -57,7 +57,7 @@ public class SequenceMatchingUiTileDisplayer : CoreMonoBehaviour
 						Vector3.zero};
 					
 					Tween scalePath = new Tween(tileLabelTransform, 0.5f, new TweenConfig()
-					                            .scalePath(new GoSpline(cPath)));
+					                            .scalePath(new GoSpline(cPath), true));
 
 					Go.addTween(scalePath);
 					scalePath.play();
@@ -440,7 +440,7 @@ public class SequenceMatchingUiTileDisplayer : CoreMonoBehaviour
 			-(tileTransform.localScale * (1.0f - NormalTileMultOfOriginal))};
 		
 		Tween scale = new Tween(tileTransform, moveTime, new TweenConfig()
-		                        .scalePath(new GoSpline(path)));
+		                        .scalePath(new GoSpline(path), true));
 		
 		Tween pos = new Tween(tileTransform, moveTime, new TweenConfig()
 		                      .position(endPos));
@@ -516,7 +516,7 @@ public class SequenceMatchingUiTileDisplayer : CoreMonoBehaviour
 							Vector3.zero};
 						
 						Tween scalePath = new Tween(tileTransform, 0.5f, new TweenConfig()
-							.scalePath(new GoSpline(path)));
+							.scalePath(new GoSpline(path), true));
 						
 						Go.addTween(scalePath);
 						scalePath.play();

@@ -118,6 +118,8 @@ public class JobTests : WorldTest {
 		Hold(player, 1, 0);
 		Assert.Equal(Color.green, player.Logic.GR.Lines[0].LineColor);
 		Assert.Equal("3 + 4 = 7", math.TileValueDisplayer.CurrentValueLabel.text);
+		player.Execute("wait 0.6");
+		Assert.Equal(Vector3.one, math.TileValueDisplayer.CurrentValueLabel.transform.localScale);
 		Input.SetMouse(Input.mousePosition, false);
 		player.Execute("wait 2.5");
 
@@ -145,6 +147,7 @@ public class JobTests : WorldTest {
 		player.Execute("wait 2");
 
 		Assert.Equal(200, sequence.GameStats.CurrentScore);
+		Assert.Equal(Vector3.one, sequence.UiBridge.LabelScoreValue.transform.localScale);
 		Assert.Equal(5, sequence.SequenceInfo.SequenceSize());
 		string screen = player.Show();
 		Assert.Contains("FloatingLabel: Perfect Match!", screen);
