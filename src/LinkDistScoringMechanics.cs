@@ -317,16 +317,14 @@ public class LinkDistScoringMechanics : CoreMonoBehaviour {
 			
 			int distX = Mathf.Abs(thisTile.BoardPosX - lastTile.BoardPosX);
 			int distY = Mathf.Abs(thisTile.BoardPosY - lastTile.BoardPosY);
-			// Manhattan distance of 1 means side by side, 2 here means a diagonal neighbour. Two
-			// tiles two apart in one row would also give 2 and be scored as diagonal.
+			// Manhattan distance of 1 means side by side; a diagonal neighbour is one apart on both
+			// axes.
 			int distMan = distX + distY;
 			
-			if (distMan == 2) {
+			if (distX == 1 && distY == 1) {
 				// touching diagonal, 
 				newInfo.NumDiagLinks++;
 				consecDiagLinks++;
-				// A run's length is only recorded when the other direction breaks it, so a run
-				// that lasts to the chain's end is never written into the max fields.
 				if (consecOrthoLinks > newInfo.MaxConsecutiveOrthoLinks) {
 					newInfo.MaxConsecutiveOrthoLinks = consecOrthoLinks;
 				}
@@ -346,6 +344,13 @@ public class LinkDistScoringMechanics : CoreMonoBehaviour {
 			} else {
 				Debug.LogWarning("No support for scoring a link distance of:" + distMan);
 			}
+		}
+		// The run that lasts to the chain's end is recorded here.
+		if (consecOrthoLinks > newInfo.MaxConsecutiveOrthoLinks) {
+			newInfo.MaxConsecutiveOrthoLinks = consecOrthoLinks;
+		}
+		if (consecDiagLinks > newInfo.MaxConsecutiveDiagLinks) {
+			newInfo.MaxConsecutiveDiagLinks = consecDiagLinks;
 		}
 		
 		// Example: 3 orthogonal and 2 diagonal links give 3*10 + 2*14.14 = 58.28 distance units

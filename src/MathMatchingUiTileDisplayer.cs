@@ -139,6 +139,10 @@ public class MathMatchingUiTileDisplayer : CoreMonoBehaviour {
 	}
 
 	public void DestroyCurrentDisplay() {
+		if (CurrentValueLabelTween != null) {
+			CurrentValueLabelTween.destroy();
+			CurrentValueLabelTween = null;
+		}
 		if (this.CurrentValueLabel != null) {
 			Destroy(CurrentValueLabel.gameObject);
 			CurrentValueLabel = null;

@@ -28,8 +28,10 @@ public class SequenceMatchingDifficulty : CoreMonoBehaviour {
 	}
 	
 	public static void CleanupLevelTransferObject() {
-		// Destroys only the component; the empty holder object stays alive across scenes.
-		Object.Destroy(InternalTransfer);
+		// Destroys the holder object with its component.
+		if (InternalTransfer != null) {
+			Object.Destroy(InternalTransfer.gameObject);
+		}
 		InternalTransfer = null;
 	}
 }

@@ -867,6 +867,8 @@ public class SequenceMatchingMechanics : CoreMonoBehaviour
 
 			yield return new WaitForSeconds(1.5f);
 			TweenAlpha.Begin(levelUpLabel.gameObject, 1.0f, 0);
+
+			Destroy(levelUpLabel.gameObject, 1.0f + 1.0f);
 		}
 	}
 

@@ -11,15 +11,16 @@ namespace SharedGameHelpers {
 	public class SharedLogic {
 		/// <summary>
 		/// Counts the links between consecutive tiles of a chain: a Manhattan distance of 1 is
-		/// orthogonal, 2 is diagonal.
+		/// orthogonal, one apart on both axes is diagonal.
 		/// </summary>
 		public static TileChainSummaryInfo GetChainSummaryInfo(List<TileBehaviour> tiles) {
 			TileChainSummaryInfo info = new TileChainSummaryInfo();
 			for (int i = 1; i < tiles.Count; i++) {
-				int distMan = Mathf.Abs(tiles[i].BoardPosX - tiles[i - 1].BoardPosX) + Mathf.Abs(tiles[i].BoardPosY - tiles[i - 1].BoardPosY);
-				if (distMan == 1) {
+				int distX = Mathf.Abs(tiles[i].BoardPosX - tiles[i - 1].BoardPosX);
+				int distY = Mathf.Abs(tiles[i].BoardPosY - tiles[i - 1].BoardPosY);
+				if (distX + distY == 1) {
 					info.NumOrthoLinks++;
-				} else if (distMan == 2) {
+				} else if (distX == 1 && distY == 1) {
 					info.NumDiagLinks++;
 				}
 			}

@@ -102,7 +102,7 @@ public class TimedMechanics : CoreMonoBehaviour
 	
 			int diffSum = diffX + diffY;
 		
-			if(diffSum == 2)
+			if(diffX == 1 && diffY == 1)
 			{
 				distance += distPerUnit * Mathf.Sqrt(2.0f);
 			}
