@@ -714,6 +714,7 @@ public class GameLogic : CoreMonoBehaviour {
         TweenFlow primaryFlow = new TweenFlow().insert(0.0f, flipPositionTweenPrimary).insert(0.0f, pushPositionTweenPrimary);
         // Each tile gets its own completion callback when its animation flow finishes.
         primaryFlow.setOnCompleteHandler(pridInt.OnGoKitTweenCompleteFlipPositionNotification);
+        Go.addTween(primaryFlow);
         primaryFlow.play();
         
         Tween flipPositionTweenSecondary = new Tween(seccInt.transform, pschainAnimTime, new TweenConfig()
@@ -725,6 +726,7 @@ public class GameLogic : CoreMonoBehaviour {
         
         TweenFlow secondaryFlow = new TweenFlow().insert(0.0f, flipPositionTweenSecondary).insert(0.0f, pushPositionTweenSecondary);
         secondaryFlow.setOnCompleteHandler(seccInt.OnGoKitTweenCompleteFlipPositionNotification);
+        Go.addTween(secondaryFlow);
         secondaryFlow.play();
     }
 

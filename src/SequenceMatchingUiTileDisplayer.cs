@@ -455,6 +455,7 @@ public class SequenceMatchingUiTileDisplayer : CoreMonoBehaviour
 			Destroy(newObj);
 		});
 		
+		Go.addTween(flow);
 		flow.play();
 	}
 	

@@ -8,8 +8,8 @@ public enum EaseType { Linear, QuadOut }
 public enum LoopType { RestartFromBeginning, Yoyo }
 
 /// <summary>
-/// Runs for duration × iterations seconds of game time once played. A tween that was played on its
-/// own is finished when it completes: its handler runs, then it is no longer valid.
+/// Runs for duration × iterations seconds of game time once it is added to Go and played. A tween that
+/// Go runs is finished when it completes: its handler runs, then it is no longer valid.
 /// </summary>
 public abstract class AbstractTween
 {
@@ -36,7 +36,6 @@ public abstract class AbstractTween
 	public void play()
 	{
 		playing = true;
-		Go.addTween(this);
 	}
 
 	/// <summary>Jumps to that time and shows it, playing or not.</summary>
@@ -254,7 +253,7 @@ public class GoSpline
 	}
 }
 
-/// <summary>Advances every played tween by Time.deltaTime in its Update, from a GameObject it makes when first needed.</summary>
+/// <summary>Advances every added tween that is playing by Time.deltaTime in its Update, from a GameObject it makes when first needed.</summary>
 public class Go : MonoBehaviour
 {
 	private static Go instance;
@@ -295,6 +294,7 @@ public static class GoKitTweenExtensions
 	public static Tween localPositionTo(this Transform self, float duration, Vector3 endValue, bool isRelative = false)
 	{
 		Tween tween = new Tween(self, duration, new TweenConfig().localPosition(endValue, isRelative));
+		Go.addTween(tween);
 		tween.play();
 		return tween;
 	}

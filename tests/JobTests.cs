@@ -167,6 +167,35 @@ public class JobTests : WorldTest {
 	}
 
 	[Fact]
+	public void SequenceMatchingOrderedRowFliesACopyOfEachMatchingTile() {
+		GamePlayer player = Start("sequence");
+		SequenceMatchingUiTileDisplayer row = player.Logic.GetComponent<SequenceMatchingMechanics>().SequenceTileDisplayer;
+		player.Execute("click HelpPanel OnCloseButtonClick");
+		SetBoard(player, "12");
+		row.TileDisplayMethod = SequenceMatchingUiTileDisplayer.ETileDisplayMethod.ShowExpandedOrderedNoCounts;
+		row.SetupForNewSequence(Target(ETileType.Tile1, ETileType.Tile2));
+		player.Step(1);
+		Assert.Equal(2, ModelsOffBoard());
+
+		Hold(player, 0, 0);
+		Hold(player, 1, 0);
+		Assert.Equal(4, ModelsOffBoard());
+		player.Execute("wait 0.6");
+		Assert.Equal(2, ModelsOffBoard());
+	}
+
+	// the tile models outside the board: the target row's and the copies flying to it
+	private static int ModelsOffBoard() {
+		int count = 0;
+		foreach (MeshRenderer model in (MeshRenderer[])Object.FindObjectsOfType(typeof(MeshRenderer))) {
+			if (model.transform.parent == null && model.name.StartsWith("Tile")) {
+				count++;
+			}
+		}
+		return count;
+	}
+
+	[Fact]
 	public void DifficultyAndSavedStats() {
 		GamePlayer player = Start("sequence", "medium");
 		SequenceMatchingMechanics sequence = player.Logic.GetComponent<SequenceMatchingMechanics>();
